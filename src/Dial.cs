@@ -90,7 +90,7 @@ namespace CyveDex.Controls
 		}
 		public void ResetNeedle()
 		{
-			this.needle = new DialNeedle();
+			this.Needle = new DialNeedle();
 		}
 
 		/// <summary>Determines whether the Dial gets its texts and range from the source of the Needle</summary>

@@ -90,6 +90,8 @@ namespace CyveDex.Controls
 		public void ResetScale()
 		{
 			this.scale = new Scale();
+			scale.PropertyChanged += this.propertyHdlr;
+			scale.ObjectSearch += this.searchHdlr;
 		}
 
 		///<summary>Text above the centre</summary>

@@ -98,7 +98,7 @@ namespace CyveDex.Controls
 
 		public void ResetNeedles()
 		{
-			this.needles = new DialNeedleCollection();
+			this.Needles = new DialNeedleCollection();
 		}
 
 
