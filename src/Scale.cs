@@ -187,9 +187,8 @@ namespace CyveDex.Controls
 				if(major)
 				{
 					string label = (this.minimum + frac * (this.maximum - this.minimum)).ToString("G4");
-					double angle = FractionToAngle(frac) * Math.PI / 180;
 					SizeF size = g.MeasureString(label, Font);
-					PointF centre = new PointF(ScaleX(0.5 + Math.Sin(angle) * 0.5 * Radius * 0.75), ScaleY(0.5 - Math.Cos(angle) * 0.5 * Radius * 0.75));
+					PointF centre = PointAt(frac, Radius * 0.75);
 					g.DrawString(label, Font, brush, new RectangleF(centre.X - size.Width / 2, centre.Y - size.Height / 2, size.Width, size.Height), format);
 				}
 			}
@@ -217,13 +216,17 @@ namespace CyveDex.Controls
 			return this.antiClockwise ? this.zeroAngle - this.sweepAngle * Fraction : this.zeroAngle + this.sweepAngle * Fraction;
 		}
 
+		///<summary>Returns the point at a fraction of the scale and a radius (a fraction of the dial's radius)</summary>
+		private PointF PointAt(double Fraction, double Radius)
+		{
+			double angle = FractionToAngle(Fraction) * Math.PI / 180;
+			return new PointF(ScaleX(0.5 + Math.Sin(angle) * 0.5 * Radius), ScaleY(0.5 - Math.Cos(angle) * 0.5 * Radius));
+		}
+
 		///<summary>Draws a radial line at a fraction of the scale between two radii (fractions of the dial's radius)</summary>
 		private void DrawTick(Graphics g, Pen Pen, double Fraction, double Inner, double Outer)
 		{
-			double angle = FractionToAngle(Fraction) * Math.PI / 180;
-			g.DrawLine(Pen,
-				ScaleX(0.5 + Math.Sin(angle) * 0.5 * Inner), ScaleY(0.5 - Math.Cos(angle) * 0.5 * Inner),
-				ScaleX(0.5 + Math.Sin(angle) * 0.5 * Outer), ScaleY(0.5 - Math.Cos(angle) * 0.5 * Outer));
+			g.DrawLine(Pen, PointAt(Fraction, Inner), PointAt(Fraction, Outer));
 		}
 
 		///<summary>Connects the thresholds</summary>
