@@ -221,6 +221,9 @@ namespace CyveDex.Controls
 				rect.Y = ScaleY(0.5 + 0.5 * textPosition) - (int)(size.Height / 2.0);
 				rect.Height = (int)size.Height;
 				g.DrawString(bottomText, Font, brush, rect, format);
+
+				format.Dispose();
+				brush.Dispose();
 			}
 		}
 

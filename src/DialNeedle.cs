@@ -361,10 +361,10 @@ namespace CyveDex.Controls
 				{
 					objExistingClip=null;
 					objMask=new Rectangle(
-						ScaleX(0.5-(0.5*fillStart )),
-						ScaleY(0.5-(0.5*fillStart )),
-					  	(int)(xScale * fillStart),
-					  	(int)(yScale * fillStart));
+						ScaleX(0.5-(0.5*Math.Min( fillStart, fillFinish ))),
+						ScaleY(0.5-(0.5*Math.Min( fillStart, fillFinish ))),
+					  	(int)(xScale * Math.Min( fillStart, fillFinish )),
+					  	(int)(yScale * Math.Min( fillStart, fillFinish )));
 
 					// With several needles the hub disc is cut out of the clip rather than painted
 					// over afterwards, so another needle's fill is not covered. The old clip is
@@ -382,6 +382,7 @@ namespace CyveDex.Controls
 						objExistingClip=g.Clip;
 						g.ExcludeClip( objReg );
 
+						objReg.Dispose();
 						objPath.Dispose();
 					}
 					objBrush=new SolidBrush( fillColor );
@@ -571,7 +572,10 @@ namespace CyveDex.Controls
 					if (!MultipleNeedles)
 						g.FillEllipse( BackBrush, objMask );
 					else if (objExistingClip!=null)
+					{
 						g.Clip=objExistingClip;
+						objExistingClip.Dispose();
+					}
 
 					objBrush.Dispose();
 				}
