@@ -112,10 +112,10 @@ namespace CyveDex.Controls
 			// While a temporary value is being held, every click counts as capturing the needle.
 			if (!useTempValue)
 			{
-				if ((selrarioValue != null) && (selrarioValue is CyveDex.Values.Double))
+				if ((currentValue != null) && (currentValue is CyveDex.Values.Double))
 				{
 					dValFrac=ValueToFraction(
-						selrarioValue.ToDouble(),
+						currentValue.ToDouble(),
 						Scale);
 
 					if ((dValFrac>=MinFrac) && (dValFrac<=MaxFrac))
@@ -154,9 +154,9 @@ namespace CyveDex.Controls
 
 			if (useTempValue)
 				dValue=tempValue;
-			else if ((selrarioValue!=null) && (selrarioValue is CyveDex.Values.Double))
+			else if ((currentValue!=null) && (currentValue is CyveDex.Values.Double))
 			{
-				dValue=selrarioValue.ToDouble();
+				dValue=currentValue.ToDouble();
 			}
 			else
 			{
@@ -237,7 +237,7 @@ namespace CyveDex.Controls
 
 			SetUpScaling( DrawRect );
 
-			if ((visible)&&(selrarioValue!=null)&&(selrarioValue is CyveDex.Values.Double)&&(!double.IsNaN(selrarioValue.ToDouble())))
+			if ((visible)&&(currentValue!=null)&&(currentValue is CyveDex.Values.Double)&&(!double.IsNaN(currentValue.ToDouble())))
 			{
 				// Angles are in degrees and clockwise from 12 o'clock, hence sin for x and minus
 				// cos for y.
@@ -350,7 +350,7 @@ namespace CyveDex.Controls
 
 			SetUpScaling( DrawRect );
 
-			if ((fillEnabled) && (selrarioValue is CyveDex.Values.Double))
+			if ((fillEnabled) && (currentValue is CyveDex.Values.Double))
 			{
 				Region objExistingClip;
 				Rectangle objMask;

@@ -26,7 +26,7 @@ namespace CyveDex.Controls
 		protected double fillStart;
 		protected double fillFinish;
 		protected Color fillColor;
-		protected CyveDex.Values.Value selrarioValue;
+		protected CyveDex.Values.Value currentValue;
 		protected double tempValue;
 		protected bool useTempValue;
 
@@ -49,7 +49,7 @@ namespace CyveDex.Controls
 			this.fillFinish = 0.85;
 			this.fillColor = Color.LightGreen;
 			this.defaultValue = 0.0;
-			this.selrarioValue = new CyveDex.Values.Double(this.defaultValue);
+			this.currentValue = new CyveDex.Values.Double(this.defaultValue);
 			this.tempValue = 0.0;
 			this.useTempValue = false;
 			this.updateOnDrag = true;
@@ -230,16 +230,16 @@ namespace CyveDex.Controls
 		{
 			get
 			{
-				return (this.selrarioValue != null) ? this.selrarioValue.ToDouble() : double.NaN;
+				return (this.currentValue != null) ? this.currentValue.ToDouble() : double.NaN;
 			}
 			set
 			{
-				if(!(this.selrarioValue is CyveDex.Values.Double) || this.selrarioValue.ToDouble() != value)
+				if(!(this.currentValue is CyveDex.Values.Double) || this.currentValue.ToDouble() != value)
 				{
-					this.selrarioValue = new CyveDex.Values.Double(value);
+					this.currentValue = new CyveDex.Values.Double(value);
 					if(this.connected && this.sourceChannel != null)
 					{
-						this.sourceChannel.Value = this.selrarioValue;
+						this.sourceChannel.Value = this.currentValue;
 					}
 					OnPropertyChanged("Value");
 				}
@@ -430,7 +430,7 @@ namespace CyveDex.Controls
 		///<summary>Shows the channel's value</summary>
 		private void OnChannelValueChanged(object sender, EventArgs e)
 		{
-			this.selrarioValue = this.sourceChannel.Value;
+			this.currentValue = this.sourceChannel.Value;
 			OnPropertyChanged("Value");
 		}
 	}
